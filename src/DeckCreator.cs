@@ -52,6 +52,7 @@ public class DeckCreator : MonoBehaviour
 
     public void Init()
     {
+        SetDependentCards();
         AssignDecks();
     }
 
