@@ -28,6 +28,13 @@ public static class Scenes
 		return go;
 	}
 
+	static GameObject Tagged(string name, string tag)
+	{
+		var go = Go(name);
+		go.tag = tag;
+		return go;
+	}
+
 	static Image Img(string name, GameObject parent = null, bool active = true, float x = 0, float y = 0)
 	{
 		return Go(name, parent, active, x, y).AddComponent<Image>();
@@ -86,11 +93,9 @@ public static class Scenes
 
 	static void BuildMenu()
 	{
-		Go("google_anal").tag = "google_anal";
-		GameObject.FindGameObjectWithTag("google_anal").AddComponent<GoogleAnalyticsV4>();
+		Tagged("google_anal", "google_anal").AddComponent<GoogleAnalyticsV4>();
 
-		var menuObject = Go("menu");
-		menuObject.tag = "menu";
+		var menuObject = Tagged("menu", "menu");
 		var menu = menuObject.AddComponent<MenuScript>();
 		var games = menuObject.AddComponent<GPGDemo>();
 		menuObject.AddComponent<Notifications>();
@@ -230,14 +235,12 @@ public static class Scenes
 
 	static void BuildGame()
 	{
-		Go("google_anal").tag = "google_anal";
-		GameObject.FindGameObjectWithTag("google_anal").AddComponent<GoogleAnalyticsV4>();
+		Tagged("google_anal", "google_anal").AddComponent<GoogleAnalyticsV4>();
 
 		var prefab = MakeCard("card", null).gameObject;
 		Runtime.KeepOutOfScene(prefab);
 
-		var gameObject = Go("game");
-		gameObject.tag = "cardGame";
+		var gameObject = Tagged("game", "cardGame");
 		var game = gameObject.AddComponent<CardGame>();
 		var deck = gameObject.AddComponent<DeckCreator>();
 		gameObject.AddComponent<Solver>();
@@ -245,10 +248,8 @@ public static class Scenes
 		game.audio2 = gameObject.AddComponent<AudioSource>();
 		game.card = deck.card = prefab;
 
-		var pointText = Tmp("point_text", null);
-		pointText.gameObject.tag = "point_text";
-		var boom = Go("boom");
-		boom.tag = "boom";
+		Tagged("point_text", "point_text").AddComponent<TextMeshProUGUI>();
+		var boom = Tagged("boom", "boom");
 		boom.AddComponent<Animation>();
 		game.boom_objects = Enumerable.Range(0, 3).Select(i => Img("boom" + i, boom).gameObject).ToList();
 

@@ -24,64 +24,63 @@ namespace GoogleMobileAds.Api
 		public double Amount;
 	}
 
-	public class InterstitialAd
+	/// <summary>An ad that loads, says so on a later frame, and shows once per load.</summary>
+	public abstract class LoadedAd
 	{
-		readonly string adUnitId;
 		bool loaded;
+		protected string adUnitId;
 		public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed, OnAdLeavingApplication;
 		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
-		public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
-
-		public void LoadAd(AdRequest request)
+		protected void Load(string kind)
 		{
-			Debug.Log("[ads] interstitial requested " + adUnitId);
+			Debug.Log("[ads] " + kind + " requested " + adUnitId);
 			Runtime.Later(() => { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); });
 		}
 
 		public bool IsLoaded() { return loaded; }
 
-		public void Show()
+		protected bool Open(string kind)
 		{
-			if (!loaded) return;
+			if (!loaded) return false;
 			loaded = false;
-			Debug.Log("[ads] interstitial shown " + adUnitId);
+			Debug.Log("[ads] " + kind + " shown " + adUnitId);
 			OnAdOpening?.Invoke(this, EventArgs.Empty);
-			OnAdClosed?.Invoke(this, EventArgs.Empty);
+			return true;
 		}
+
+		protected void Close() { OnAdClosed?.Invoke(this, EventArgs.Empty); }
 	}
 
-	public class RewardBasedVideoAd
+	public class InterstitialAd : LoadedAd
+	{
+		public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
+		public void LoadAd(AdRequest request) { Load("interstitial"); }
+		public void Show() { if (Open("interstitial")) Close(); }
+	}
+
+	public class RewardBasedVideoAd : LoadedAd
 	{
 		static RewardBasedVideoAd instance;
 		public static RewardBasedVideoAd Instance { get { return instance ?? (instance = new RewardBasedVideoAd()); } }
 		/// <summary>A new run of the program: the shared video and its subscribers start over.</summary>
 		public static void Reset() { instance = null; }
 
-		bool loaded;
-		string adUnitId;
-		public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdStarted, OnAdClosed, OnAdLeavingApplication;
-		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+		public event EventHandler<EventArgs> OnAdStarted;
 		public event EventHandler<Reward> OnAdRewarded;
 
 		public void LoadAd(AdRequest request, string adUnitId)
 		{
 			this.adUnitId = adUnitId;
-			Debug.Log("[ads] rewarded video requested " + adUnitId);
-			Runtime.Later(() => { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); });
+			Load("rewarded video");
 		}
-
-		public bool IsLoaded() { return loaded; }
 
 		public void Show()
 		{
-			if (!loaded) return;
-			loaded = false;
-			Debug.Log("[ads] rewarded video shown " + adUnitId);
-			OnAdOpening?.Invoke(this, EventArgs.Empty);
+			if (!Open("rewarded video")) return;
 			OnAdStarted?.Invoke(this, EventArgs.Empty);
 			OnAdRewarded?.Invoke(this, new Reward { Type = "coins", Amount = 1 });
-			OnAdClosed?.Invoke(this, EventArgs.Empty);
+			Close();
 		}
 	}
 }
