@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -40,7 +41,7 @@ public class Shell
 		return Runtime.Objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 	}
 
-	static System.Collections.Generic.IEnumerable<GameObject> Roots()
+	static IEnumerable<GameObject> Roots()
 	{
 		return Runtime.Objects.Where(g => g.transform.parent == null);
 	}
@@ -67,13 +68,13 @@ public class Shell
 				Input.Press(KeyCode.Escape);
 				break;
 			case "wait":
-				float seconds = float.Parse(name ?? "1", CultureInfo.InvariantCulture);
+				if (!float.TryParse(name ?? "1", NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds)) { output.WriteLine("wait takes seconds"); return; }
 				for (int i = 1; i < Math.Round(seconds / Runtime.FrameStep) && !Ended; i++) Runtime.Frame();
 				break;
 			case "drag":
 				var bar = name == null ? null : Find(name)?.GetComponent<Scrollbar>();
-				if (bar == null || words.Length < 3) output.WriteLine("can't drag " + name);
-				else bar.value = float.Parse(words[2], CultureInfo.InvariantCulture);
+				if (bar == null || words.Length < 3 || !float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float value)) output.WriteLine("can't drag " + name);
+				else bar.value = value;
 				break;
 			case "type":
 				var field = name == null ? null : Find(name)?.GetComponent<Text>();
