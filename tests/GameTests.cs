@@ -17,8 +17,7 @@ public class GameTests
 		var table = Table;
 		for (int k = 0; k < 28; k++)
 		{
-			int n = table[k].number, open = Game.current_number;
-			if (table[k].playable == 0 && table[k].gameObject.activeSelf && (Math.Abs(n - open) == 1 || n + open == 14 && n * open == 13)) return k;
+			if (table[k].playable == 0 && table[k].gameObject.activeSelf && PlaysOn(table[k].number, Game.current_number)) return k;
 		}
 		return -1;
 	}

@@ -46,6 +46,9 @@ public sealed class Play : IDisposable
 	public static CardGame Game { get { return Find("game").GetComponent<CardGame>(); } }
 	public static List<Card> Table { get { return Find("game").GetComponent<DeckCreator>().cards_on_table; } }
 
+	/// <summary>Whether a card of this rank plays on the open card: one rank either way, king and ace adjacent.</summary>
+	public static bool PlaysOn(int rank, int open) { return Math.Abs(rank - open) == 1 || rank + open == 14 && rank * open == 13; }
+
 	/// <summary>From the menu into a dealt table of this level, with coins enough for it.</summary>
 	public Play StartGame(int level, int coins = 20000)
 	{
@@ -69,7 +72,7 @@ public sealed class Play : IDisposable
 			for (int i = 0; i < 28; i++)
 			{
 				int n = table[i].number;
-				if ((removed >> i & 1) == 0 && (covers[i] & ~removed) == 0 && (Math.Abs(n - open) == 1 || n + open == 14 && n * open == 13))
+				if ((removed >> i & 1) == 0 && (covers[i] & ~removed) == 0 && PlaysOn(n, open))
 				{
 					path.Add("tap card" + i);
 					if (Search(removed | 1 << i, drawn, n)) return true;
