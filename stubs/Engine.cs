@@ -191,12 +191,11 @@ namespace UnityEngine
 		public int sortingOrder;
 	}
 
-	/// <summary>Records what it is told; a trigger tied by the start to the method that its clip's
+	/// <summary>Records the triggers it is set; a trigger tied by the start to the method that its clip's
 	/// event calls runs that method on the next frame, when the clip would reach the event.</summary>
 	public class Animator : Behaviour
 	{
 		public readonly List<string> triggers = new List<string>();
-		public readonly Dictionary<string, int> integers = new Dictionary<string, int>();
 		readonly Dictionary<string, Action<Animator>> clipEvents = new Dictionary<string, Action<Animator>>();
 
 		public void TieClipEvent(string trigger, Action<Animator> call) { clipEvents[trigger] = call; }
@@ -206,7 +205,7 @@ namespace UnityEngine
 			if (clipEvents.TryGetValue(trigger, out var call))
 				Runtime.Later(() => { if (this && gameObject.activeInHierarchy) call(this); });
 		}
-		public void SetInteger(string parameter, int value) { integers[parameter] = value; }
+		public void SetInteger(string parameter, int value) { }
 	}
 
 	/// <summary>Plays for its clip's length.</summary>
@@ -221,8 +220,7 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		public readonly Dictionary<int, Color> colors = new Dictionary<int, Color>();
-		public void SetColor(int nameID, Color color) { colors[nameID] = color; }
+		public void SetColor(int nameID, Color color) { }
 	}
 }
 

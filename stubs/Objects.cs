@@ -95,13 +95,12 @@ namespace UnityEngine
 		public Transform transform { get; private set; }
 
 		public GameObject() : this("New Game Object") { }
-		public GameObject(string name) : this(name, true) { }
-		internal GameObject(string name, bool inScene)
+		public GameObject(string name)
 		{
 			this.name = name;
 			transform = new RectTransform { gameObject = this };
 			components.Add(transform);
-			Runtime.Created(this, inScene);
+			Runtime.Created(this);
 		}
 
 		public GameObject gameObject { get { return this; } }
@@ -134,7 +133,7 @@ namespace UnityEngine
 
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
-			return Runtime.SceneObjects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
+			return Runtime.Objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
 		}
 	}
 

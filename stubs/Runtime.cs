@@ -29,9 +29,8 @@ namespace UnityEngine
 		internal static string pendingScene;
 		internal static AsyncOperation pendingAsync;
 
-		internal static IEnumerable<GameObject> SceneObjects { get { return scene.Where(g => !g.destroyed); } }
-		/// <summary>The loaded scene's objects, for the start.</summary>
-		public static IEnumerable<GameObject> Objects { get { return SceneObjects.ToList(); } }
+		/// <summary>The loaded scene's objects.</summary>
+		public static IEnumerable<GameObject> Objects { get { return scene.Where(g => !g.destroyed); } }
 
 		/// <summary>Starts over: no scene, no frames, no routines (a new run of the program).</summary>
 		public static void Reset()
@@ -52,7 +51,7 @@ namespace UnityEngine
 			foreach (var child in go.transform.children) KeepOutOfScene(child.gameObject);
 		}
 
-		internal static void Created(GameObject go, bool inScene) { if (inScene) scene.Add(go); }
+		internal static void Created(GameObject go) { scene.Add(go); }
 
 		/// <summary>Runs the code after the current frame's updates (an event that arrives later).</summary>
 		public static void Later(Action action) { later.Add(action); }
@@ -168,7 +167,7 @@ namespace UnityEngine
 		{
 			FrameCount++;
 			Now += FrameStep;
-			var live = SceneObjects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<MonoBehaviour>()).ToList();
+			var live = Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<MonoBehaviour>()).ToList();
 			foreach (var mb in live)
 				if (!mb.started && mb.awoken && mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy) { mb.started = true; Call(mb, "Start"); }
 			foreach (var mb in live)

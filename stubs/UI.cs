@@ -21,9 +21,7 @@ namespace UnityEngine.UI
 	{
 		public Color color = Color.white;
 		public bool raycastTarget = true;
-		/// <summary>The alpha that the last CrossFadeAlpha fades to.</summary>
-		public float alpha = 1;
-		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { this.alpha = alpha; }
+		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { }
 	}
 
 	public class Image : Graphic
