@@ -11,6 +11,13 @@ public class GameTests
 {
 	static bool FaceUp(int k) { return Find("card" + k).transform.Find("Text").gameObject.activeSelf; }
 
+	/// <summary>Whether the dealt deck is a line of the deal file of this name or of its "_2" twin.</summary>
+	static bool DealtFrom(string name)
+	{
+		string line = string.Join("", Find("game").GetComponent<Solver>().shuffled_new_deck.Select(c => c + " "));
+		return new[] { name, name + "_2" }.Any(f => File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", f + ".txt")).Split('\n').Contains(line));
+	}
+
 	/// <summary>The first table card that plays on the open card, or -1.</summary>
 	static int Playable()
 	{
@@ -37,9 +44,7 @@ public class GameTests
 		using var play = new Play(3);
 		play.StartGame(1);
 		var deck = Find("game").GetComponent<Solver>().shuffled_new_deck;
-		string line = string.Join("", deck.Select(c => c + " "));
-		var files = new[] { "game_easy", "game_easy_2" }.Select(f => File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", f + ".txt")));
-		Assert.Contains(files, f => f.Split('\n').Contains(line));
+		Assert.True(DealtFrom("game_easy"));
 		for (int k = 0; k < 28; k++)
 		{
 			Assert.Equal(deck[k] % 100, Table[k].number);
@@ -62,9 +67,7 @@ public class GameTests
 		{
 			using var play = new Play(level);
 			play.StartGame(level);
-			string line = string.Join("", Find("game").GetComponent<Solver>().shuffled_new_deck.Select(c => c + " "));
-			var files = new[] { names, names + "_2" }.Select(f => File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", f + ".txt")));
-			Assert.Contains(files, f => f.Split('\n').Contains(line));
+			Assert.True(DealtFrom(names));
 		}
 	}
 
