@@ -14,7 +14,6 @@ public class AdManager : MonoBehaviour
 	public RewardBasedVideoAd rewardBasedVideo;
 	public Button gold;
 	bool rewarded_flag = false;
-	bool inter_flag = false;
 
 	private void Awake()
 	{
@@ -39,18 +38,13 @@ public class AdManager : MonoBehaviour
 
 		interstitial = new InterstitialAd(adUnitId);
 
-		// The handlers are attached only on the first call; later reloads build a new interstitial
-		// without handlers, so only the first one's events reach this class.
-		if (inter_flag == false)
-		{
-			interstitial.OnAdLoaded += HandleInterstitialLoaded;
-			interstitial.OnAdFailedToLoad += HandleInterstitialFailedToLoad;
-			interstitial.OnAdOpening += HandleInterstitialOpened;
-			interstitial.OnAdClosed += HandleInterstitialClosed;
-			interstitial.OnAdLeavingApplication += HandleInterstitialLeftApplication;
-
-			inter_flag = true;
-		}
+		// Each reload builds a new interstitial, so its handlers are attached every time; its closed
+		// handler requests the next one.
+		interstitial.OnAdLoaded += HandleInterstitialLoaded;
+		interstitial.OnAdFailedToLoad += HandleInterstitialFailedToLoad;
+		interstitial.OnAdOpening += HandleInterstitialOpened;
+		interstitial.OnAdClosed += HandleInterstitialClosed;
+		interstitial.OnAdLeavingApplication += HandleInterstitialLeftApplication;
 
 
 		interstitial.LoadAd(createAdRequest());

@@ -352,7 +352,7 @@ public class Card : MonoBehaviour
         if (!isBack)
         {
             gameObject.SetActive(false);
-            GetComponent<RectTransform>().localRotation = new Quaternion(0f, 0f, 0f, 0f);
+            GetComponent<RectTransform>().localRotation = Quaternion.identity;
             // The game end is flagged once every remaining card is used and no table card can
             // still be played.
             if (cardGame.used_card_number == cardGame.remaining_cards.Count && !cardGame.check_playables_bool())

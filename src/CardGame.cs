@@ -853,7 +853,7 @@ public class CardGame : MonoBehaviour {
                 }
             }
             red_points(hint_value, hint_button.transform.position);
-            if(remaining_card_number > 0)
+            if(remaining_card_number >= 0)
             {
                 backcard_light.GetComponent<Animation>().Rewind();
                 backcard_light.GetComponent<Animation>().Play();
@@ -1213,6 +1213,7 @@ public class CardGame : MonoBehaviour {
             if (on_game_stack.Count != 0 && stack.Count != 0 && undo_times != 0)
             {
                 GoogleAnalyticsV4.instance.LogEvent("Undo", "Done", "inGame " + level.ToString(), 1);
+                time_left_to_end = 11f;
                 ends_start = false;
                 finished_text.text = string.Empty;
                 if (isReplay != 1)
@@ -1440,7 +1441,7 @@ public class CardGame : MonoBehaviour {
         {
             onGame_card.SetActive(false);
 
-            for (int i = deckCreator.cards_on_table.Count - 1; i > 0; i--)
+            for (int i = deckCreator.cards_on_table.Count - 1; i >= 0; i--)
             {
                 if (deckCreator.cards_on_table[i].gameObject.activeSelf)
                 {

@@ -42,7 +42,7 @@ public class DeckCreator : MonoBehaviour
     private void set_card_image()
     {
         //set card image
-        for (int i = 0; i < all_cards.Count - 1; i++)
+        for (int i = 0; i < all_cards.Count; i++)
         {
             if (all_cards[i].playable == 0)
                 all_cards[i].GetComponent<UnityEngine.UI.Image>().sprite = Resources.Load<Sprite>("deck_front_" + (PlayerPrefs.GetInt("deck_front", 0)).ToString());

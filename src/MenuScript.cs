@@ -145,12 +145,12 @@ public class MenuScript : MonoBehaviour
         PlayerPrefs.SetInt("Session", PlayerPrefs.GetInt("Session", 0) + 1);
 
 
-        // Coin buckets for analytics. Exactly 1,000 matches no range and reaches the final branch,
-        // which logs the displayed text.
+        // Coin buckets for analytics. Every balance matches one range, so the final branch, which
+        // logs the displayed text, is not reached.
         if (coins < 1000) {
             GoogleAnalyticsV4.instance.LogEvent("Coins", "<1.000", "inMenu", 1);
         }
-        else if (coins > 1000 && coins < 5000) {
+        else if (coins >= 1000 && coins < 5000) {
             GoogleAnalyticsV4.instance.LogEvent("Coins", "1.000-5.000", "inMenu", 1);
         }
         else if (coins >= 5000 && coins < 10000)  {
@@ -693,9 +693,10 @@ public class MenuScript : MonoBehaviour
         gift_panel.SetActive(true);
         StartCoroutine(light_animate(particles_gift));
 
-        // "day" holds the day of the month on which the next claim unlocks, as written by
-        // save_date. A day number above it resets the streak to step 1.
-        if (System.DateTime.Now.Day > PlayerPrefs.GetInt("day", 0))
+        // "year", "month" and "day" hold the date on which the next claim unlocks, as written by
+        // save_date. A later date, in any month, resets the streak to step 1.
+        DateTime now = DateTime.Now;
+        if (now.Year * 10000 + now.Month * 100 + now.Day > PlayerPrefs.GetInt("year", 0) * 10000 + PlayerPrefs.GetInt("month", 0) * 100 + PlayerPrefs.GetInt("day", 0))
         {
            PlayerPrefs.SetInt("gift", 1);
         }
@@ -769,7 +770,7 @@ public class MenuScript : MonoBehaviour
     {
         DateTime time = DateTime.Now;
         int curr_gift = 1;
-        if (time.Day == PlayerPrefs.GetInt("day", 0))
+        if (time.Year * 10000 + time.Month * 100 + time.Day == PlayerPrefs.GetInt("year", 0) * 10000 + PlayerPrefs.GetInt("month", 0) * 100 + PlayerPrefs.GetInt("day", 0))
         {
             //collected today
             if (PlayerPrefs.GetInt("gift", 1) == 5)
@@ -898,7 +899,7 @@ public class MenuScript : MonoBehaviour
     public void save_close_profile_panel()
     {
         _audio.PlayOneShot(buttonClick, 0.7f);
-        if (chosen_name_text.text.Length != 0) {
+        if (chosen_name_text.text.Trim().Length != 0) {
             // A name of "LGBT" or "lgbt" is saved and shown as "#lovewins".
             if (chosen_name_text.text == "LGBT" || chosen_name_text.text == "lgbt")
             {

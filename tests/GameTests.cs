@@ -242,8 +242,12 @@ public class GameTests
 	{
 		using var play = new Play(11);
 		play.StartGame(1, 1000);
+		play.Do("tap card22", "wait 1.5");
 		for (int i = 0; i < 23; i++) play.Do("tap newCard_button", "wait 0.6");
 		play.Do("wait 2");
+		Assert.StartsWith("Game Ends in:", Text("finished_text"));
+		// An undo stops the countdown; running out again counts down from the start.
+		play.Do("wait 6", "tap undo_button", "wait 1", "tap newCard_button", "wait 3");
 		Assert.StartsWith("Game Ends in:", Text("finished_text"));
 		play.Do("wait 10");
 		Assert.True(Active("win_lost_screen"));
@@ -251,7 +255,13 @@ public class GameTests
 		Assert.Equal("- 100", Text("earned_coins_text"));
 		Assert.True(Active("winlost_replay_button"));
 		Assert.Equal(900, Pref("coins"));
+		// Each closed interstitial requests the next, so every later show finds one loaded.
+		int shown = Shown(play);
+		for (int i = 0; i < 3; i++) { AdManager.instance.ShowInterstitial(); play.Do("wait 0.1"); }
+		Assert.Equal(shown + 3, Shown(play));
 	}
+
+	static int Shown(Play play) { return play.Log.ToString().Split("[ads] interstitial shown").Length - 1; }
 
 	[Fact]
 	public void Job21_Replay_HalfTheFeeRewindsEveryMoveSameDeal()

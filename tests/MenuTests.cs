@@ -83,6 +83,12 @@ public class MenuTests
 		play.Restart();
 		Assert.Equal(coins + 200, Pref("coins"));
 		Assert.Equal(2, Pref("gift"));
+		// So does one late in the previous month, though its day number may be above today's.
+		coins = Pref("coins");
+		UnlockGiftAgo(TimeSpan.FromDays(DateTime.Now.Day));
+		PlayerPrefs.SetInt("day", 28);
+		play.Restart();
+		Assert.Equal(coins + 200, Pref("coins"));
 	}
 
 	[Fact]

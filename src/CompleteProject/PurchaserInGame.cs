@@ -31,6 +31,10 @@ namespace CompleteProject
             {
                 InitializePurchasing();
             }
+            else
+            {
+                OnInitialized(m_StoreController, m_StoreExtensionProvider);
+            }
         }
 
         public void buy10()
