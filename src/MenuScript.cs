@@ -695,8 +695,7 @@ public class MenuScript : MonoBehaviour
 
         // "year", "month" and "day" hold the date on which the next claim unlocks, as written by
         // save_date. A later date, in any month, resets the streak to step 1.
-        DateTime now = DateTime.Now;
-        if (now.Year * 10000 + now.Month * 100 + now.Day > PlayerPrefs.GetInt("year", 0) * 10000 + PlayerPrefs.GetInt("month", 0) * 100 + PlayerPrefs.GetInt("day", 0))
+        if (today_past_unlock() > 0)
         {
            PlayerPrefs.SetInt("gift", 1);
         }
@@ -762,6 +761,16 @@ public class MenuScript : MonoBehaviour
     }
 
     /// <summary>
+    /// Today less the stored unlock date, both read as yyyymmdd: 0 on the unlock day, above 0 once it
+    /// has passed, in any month.
+    /// </summary>
+    private int today_past_unlock()
+    {
+        DateTime now = DateTime.Now;
+        return now.Year * 10000 + now.Month * 100 + now.Day - (PlayerPrefs.GetInt("year", 0) * 10000 + PlayerPrefs.GetInt("month", 0) * 100 + PlayerPrefs.GetInt("day", 0));
+    }
+
+    /// <summary>
     /// Advances the streak step, capped at 5, when the claim lands on the stored unlock day or in
     /// the first session. Otherwise the next claim is step 2. It then stores now + 1 day, field by
     /// field, as the next unlock time.
@@ -770,7 +779,7 @@ public class MenuScript : MonoBehaviour
     {
         DateTime time = DateTime.Now;
         int curr_gift = 1;
-        if (time.Year * 10000 + time.Month * 100 + time.Day == PlayerPrefs.GetInt("year", 0) * 10000 + PlayerPrefs.GetInt("month", 0) * 100 + PlayerPrefs.GetInt("day", 0))
+        if (today_past_unlock() == 0)
         {
             //collected today
             if (PlayerPrefs.GetInt("gift", 1) == 5)
