@@ -1035,20 +1035,20 @@ public class CardGame : MonoBehaviour {
         // 20 and slides to one slot step per index from there.
         for (int i = 0; i < 3; i++)
         {
-            GameObject emptyy = new GameObject("backcard");
-            emptyy.AddComponent<Image>();
-            emptyy.GetComponent<Image>().raycastTarget = false;
+            GameObject back_card = new GameObject("backcard");
+            back_card.AddComponent<Image>();
+            back_card.GetComponent<Image>().raycastTarget = false;
             RectTransform temp = onGame_card.transform.Find("backcard").GetComponent<RectTransform>();
-            emptyy.GetComponent<RectTransform>().sizeDelta = temp.sizeDelta;
-            emptyy.GetComponent<RectTransform>().localScale = temp.lossyScale;
-            emptyy.GetComponent<Image>().preserveAspect = true;
-            emptyy.GetComponent<Image>().sprite = Resources.Load<Sprite>(empty_playcard.backCard_image);
-            emptyy.transform.position = old_positions[20];
-            float temp_len = old_positions[1].x-old_positions[0].x;
+            back_card.GetComponent<RectTransform>().sizeDelta = temp.sizeDelta;
+            back_card.GetComponent<RectTransform>().localScale = temp.lossyScale;
+            back_card.GetComponent<Image>().preserveAspect = true;
+            back_card.GetComponent<Image>().sprite = Resources.Load<Sprite>(empty_playcard.backCard_image);
+            back_card.transform.position = old_positions[20];
+            float slot_step = old_positions[1].x-old_positions[0].x;
 
-            Vector3 currentVector3 = new Vector3(old_positions[20].x + (temp_len * i), old_positions[20].y, old_positions[20].z);
+            Vector3 currentVector3 = new Vector3(old_positions[20].x + (slot_step * i), old_positions[20].y, old_positions[20].z);
 
-            StartCoroutine(move(emptyy, currentVector3, 0.6f));
+            StartCoroutine(move(back_card, currentVector3, 0.6f));
    
 
             // Range upper bounds are exclusive: number is 1..13 and sign is 1..4.
@@ -1139,10 +1139,10 @@ public class CardGame : MonoBehaviour {
 
             // New backs go to the front of the list and the sibling order, matching
             // slide_coordinates, which indexes backs by remaining_card_number.
-            remaining_backCards.Insert(i, emptyy);
+            remaining_backCards.Insert(i, back_card);
 
-            emptyy.transform.SetParent(backcards_parent.gameObject.transform);
-            emptyy.transform.SetSiblingIndex(i);
+            back_card.transform.SetParent(backcards_parent.gameObject.transform);
+            back_card.transform.SetSiblingIndex(i);
         }
 
         remaining_cards_number_text.text = (remaining_card_number + 1).ToString();
@@ -1156,21 +1156,21 @@ public class CardGame : MonoBehaviour {
     /// </summary>
     private void slide_coordinates(bool isForward)
     {
-        float second_vector = old_positions[1].x - old_positions[0].x;
+        float slot_step = old_positions[1].x - old_positions[0].x;
 
-        Vector3 windows_tt;
+        Vector3 target;
         if (isForward)
         {
             remaining_backCards[remaining_card_number].SetActive(false);
-            windows_tt = new Vector3(first_pos_back_cards.x + (second_vector * used_card_number), first_pos_back_cards.y, first_pos_back_cards.z);
+            target = new Vector3(first_pos_back_cards.x + (slot_step * used_card_number), first_pos_back_cards.y, first_pos_back_cards.z);
         }
         else
         {
             remaining_backCards[remaining_card_number].SetActive(true);
-            windows_tt = new Vector3(backcards_parent.transform.position.x - second_vector, backcards_parent.transform.position.y, backcards_parent.transform.position.z);
+            target = new Vector3(backcards_parent.transform.position.x - slot_step, backcards_parent.transform.position.y, backcards_parent.transform.position.z);
         }
 
-        StartCoroutine(slide_backCards(backcards_parent.transform.position, windows_tt, 0.3f));
+        StartCoroutine(slide_backCards(backcards_parent.transform.position, target, 0.3f));
     }
     private bool V3Equal(Vector3 a, Vector3 b)
     {

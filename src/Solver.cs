@@ -79,9 +79,9 @@ public class Solver : MonoBehaviour
 	{
 		string[] stringArr = arr.Split(' ');
 		Array.Resize(ref stringArr, stringArr.Length -1);
-		int[] false_arr = Array.ConvertAll(stringArr, int.Parse);
+		int[] numbers = Array.ConvertAll(stringArr, int.Parse);
 		List<int> x = new List<int>();
-		x.AddRange(false_arr);
+		x.AddRange(numbers);
 		return x;
 	}
 
