@@ -226,7 +226,7 @@ public class CardGame : MonoBehaviour {
 
         // The card back sprite follows the saved card type, so a saved type of 2 loads
         // "card_back_2".
-        flip_new_card.GetComponent<Image>().sprite = Resources.Load<Sprite>(("card_back_") + PlayerPrefs.GetInt("type_of_card", 0).ToString());
+        flip_new_card.GetComponent<Image>().sprite = Resources.Load<Sprite>("card_back_" + PlayerPrefs.GetInt("type_of_card", 0).ToString());
 
         point_text = GameObject.FindGameObjectWithTag("point_text").GetComponent<TextMeshProUGUI>();
     }
@@ -275,7 +275,7 @@ public class CardGame : MonoBehaviour {
             undo_button.SetActive(false);
         }
         extra_cards_value_text.text = extra_cards_value.ToString();
-        bg_image.sprite = Resources.Load<Sprite>(("background_") + PlayerPrefs.GetString("bg", "0"));
+        bg_image.sprite = Resources.Load<Sprite>("background_" + PlayerPrefs.GetString("bg", "0"));
 
         // A background other than the default gets a zero sizeDelta, so it stretches to its
         // anchors instead of keeping its authored size.
@@ -619,8 +619,8 @@ public class CardGame : MonoBehaviour {
         // Passing hint_flag false stops this playable scan from charging a hint. Its only effects
         // are the shake animation and resetting hint_flag.
         check_playables(false,true);
-        int number = (remaining_cards[used_card_number]) % 100;
-        int sign = (remaining_cards[used_card_number]) / 100;
+        int number = remaining_cards[used_card_number] % 100;
+        int sign = remaining_cards[used_card_number] / 100;
         // The very first draw has no previous open card. Only its own value is pushed, with no
         // placeholder on the card stack, so undo cannot go back past it.
         if (used_card_number == 0)
@@ -647,7 +647,7 @@ public class CardGame : MonoBehaviour {
         }
         used_card_number++;
         remaining_card_number--;
-        remaining_cards_number_text.text = ((remaining_cards.Count - used_card_number)).ToString();
+        remaining_cards_number_text.text = (remaining_cards.Count - used_card_number).ToString();
         current_number = number;
         current_sign = sign;
 
@@ -709,8 +709,6 @@ public class CardGame : MonoBehaviour {
     /// </summary>
     public void create_back_cards()
     {
-        Vector3 pos = onGame_card.transform.localPosition;
-
         for(int i=0; i< remaining_backCards.Count; i++)
         {
             remaining_backCards[i].transform.position = remaining_backCards[0].transform.position;
@@ -720,7 +718,7 @@ public class CardGame : MonoBehaviour {
         {
             remaining_backCards[i].GetComponent<Image>().sprite = Resources.Load<Sprite>(empty_playcard.backCard_image);    
             StartCoroutine(move(remaining_backCards[i], old_positions[i], 0.5f));
-            remaining_backCards[i].transform.SetParent(backcards_parent.gameObject.transform);
+            remaining_backCards[i].transform.SetParent(backcards_parent.transform);
         }
 
         RectTransform temp = remaining_backCards[0].transform.GetComponent<RectTransform>();
@@ -877,7 +875,7 @@ public class CardGame : MonoBehaviour {
         start_text_move(true);
 
         score -= value;
-        score_text.text = score.ToString(); ;
+        score_text.text = score.ToString();
         
         hint_flag = false;
     }
@@ -1141,7 +1139,7 @@ public class CardGame : MonoBehaviour {
             // slide_coordinates, which indexes backs by remaining_card_number.
             remaining_backCards.Insert(i, back_card);
 
-            back_card.transform.SetParent(backcards_parent.gameObject.transform);
+            back_card.transform.SetParent(backcards_parent.transform);
             back_card.transform.SetSiblingIndex(i);
         }
 
@@ -1402,10 +1400,10 @@ public class CardGame : MonoBehaviour {
     {
         if (isWin)
         {
-            Vector3 temp_pos = onGame_card.gameObject.transform.position;
+            Vector3 temp_pos = onGame_card.transform.position;
             yield return StartCoroutine(move(onGame_card, new Vector3(0, temp_pos.y, temp_pos.z), 1.3f));
 
-            temp_pos = onGame_card.gameObject.transform.position;
+            temp_pos = onGame_card.transform.position;
             for (int i = 0; i < deckCreator.cards_on_table.Count; i++)
             {
                 deckCreator.cards_on_table[i].transform.parent.position = new Vector3(0, temp_pos.y, temp_pos.z);
@@ -1528,7 +1526,7 @@ public class CardGame : MonoBehaviour {
 
             // A loss shows half the score as experience, rounded (45 gives 23), and the level
             // price as coins lost.
-            earned_exp_text.text = "+ " + (Mathf.RoundToInt(score/2f).ToString());
+            earned_exp_text.text = "+ " + Mathf.RoundToInt(score/2f).ToString();
             earned_coins_text.text = "- " + cost_coins.ToString();
 
             // A replay is offered only if this game was not already a replay. Without it, the

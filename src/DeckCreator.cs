@@ -45,9 +45,9 @@ public class DeckCreator : MonoBehaviour
         for (int i = 0; i < all_cards.Count; i++)
         {
             if (all_cards[i].playable == 0)
-                all_cards[i].GetComponent<UnityEngine.UI.Image>().sprite = Resources.Load<Sprite>("deck_front_" + (PlayerPrefs.GetInt("deck_front", 0)).ToString());
+                all_cards[i].GetComponent<UnityEngine.UI.Image>().sprite = Resources.Load<Sprite>("deck_front_" + PlayerPrefs.GetInt("deck_front", 0).ToString());
         }
-        cardGame.onGame_card.transform.GetChild(0).GetComponent<UnityEngine.UI.Image>().sprite = Resources.Load<Sprite>("deck_front_" + (PlayerPrefs.GetInt("deck_front", 0)).ToString()); ;
+        cardGame.onGame_card.transform.GetChild(0).GetComponent<UnityEngine.UI.Image>().sprite = Resources.Load<Sprite>("deck_front_" + PlayerPrefs.GetInt("deck_front", 0).ToString());
     }
 
     public void Init()
@@ -107,7 +107,7 @@ public class DeckCreator : MonoBehaviour
                 cards_on_table.Add(playcards[k].transform.GetChild(0).GetComponent<Card>());
                 if (i == 0)
                 {
-                    (playcards[k].transform.GetChild(0).GetComponent<Card>()).pivot();
+                    playcards[k].transform.GetChild(0).GetComponent<Card>().pivot();
                     if (j == 0)
                     {
                         StartCoroutine(move(playcards[k], v, 0.5f));
@@ -151,14 +151,14 @@ public class DeckCreator : MonoBehaviour
                     // On the last tier only j < 10 is dealt, so just those 10 base cards are
                     // face-up (playable = 0) and move, which makes the count of moving cards 3 + 6
                     // + 9 + 10.
-                    if (j < ((3 * (i + 1))) - 2)
+                    if (j < 3 * (i + 1) - 2)
                     {
-                        (playcards[k].transform.GetChild(0).GetComponent<Card>()).playable = 0;
+                        playcards[k].transform.GetChild(0).GetComponent<Card>().playable = 0;
                         StartCoroutine(move(playcards[k], v, 2.1f + j * 0.2f));
                         playcards[k].transform.GetChild(0).GetComponent<Canvas>().sortingOrder = 4;
                     }
                 }
-               (playcards[k].transform.GetChild(0).GetComponent<Card>()).index = k;
+               playcards[k].transform.GetChild(0).GetComponent<Card>().index = k;
                 k++;
             }
         }

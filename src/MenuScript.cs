@@ -668,7 +668,6 @@ public class MenuScript : MonoBehaviour
     /// </summary>
     IEnumerator move(GameObject obje, Vector3 pointB)
     {
-        var pointA = obje.transform.localPosition;
         float time = 0.2f;
         float t = 0;
 
