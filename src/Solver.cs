@@ -30,25 +30,25 @@ public class Solver : MonoBehaviour
 
 		if (PlayerPrefs.GetInt ("level") == 1) {
 			if (i == 0) {
-				filedata = ((TextAsset)Resources.Load ("game_easy", typeof(TextAsset)));
+				filedata = Resources.Load<TextAsset> ("game_easy");
 			} else {
-				filedata = ((TextAsset)Resources.Load ("game_easy_2", typeof(TextAsset)));
+				filedata = Resources.Load<TextAsset> ("game_easy_2");
 			}
 		}
 		else if (PlayerPrefs.GetInt("level") == 2)
 		{
 			if (i == 0) {
-				filedata = ((TextAsset)Resources.Load ("game_med", typeof(TextAsset)));
+				filedata = Resources.Load<TextAsset> ("game_med");
 			} else {
-				filedata = ((TextAsset)Resources.Load ("game_med_2", typeof(TextAsset)));
+				filedata = Resources.Load<TextAsset> ("game_med_2");
 			}
 		}
 		else
 		{
 			if (i == 0) {
-				filedata = ((TextAsset)Resources.Load ("game_hard", typeof(TextAsset)));
+				filedata = Resources.Load<TextAsset> ("game_hard");
 			} else {
-				filedata = ((TextAsset)Resources.Load ("game_hard_2", typeof(TextAsset)));
+				filedata = Resources.Load<TextAsset> ("game_hard_2");
 			}
 		}
 			
